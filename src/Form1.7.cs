@@ -6,7 +6,6 @@ namespace ZenvoRa
     using System.Globalization;
     using System.Threading;
     using System.IO.Ports;
-    using ZenvoRa.Methods;
     using System.Drawing;
     using ZenvoRa.Properties;
     using System.Linq;

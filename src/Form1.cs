@@ -13,7 +13,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using System.Linq;
-using XModemLib;
 using System.Timers;
 using Timer = System.Timers.Timer;
 using JCS;
@@ -60,7 +59,7 @@ namespace ZenvoRa
         bool Program = false, Pretest = false, LicenseOK = false, NewLaibai = false;
         int Lite_Customer_SN = 0, HCD900_Customer_SN = 0, Lite_license_count = 0, HCD_Reference_license_count = 0, Pretest_license_count = 0;
         static int comboBox3_SelectedIndex = 0;
-        string[] Lite_license = { }, HCD_Reference = { }, HCD_Reference_SN = { }, HCD_Reference_license = { }, Lite_ver = { }, HCD900_ver = { }, Pretest_license = { };
+        string[] Lite_license = { }, HCD_Reference = { }, HCD_Reference_SN = { }, HCD_Reference_license = { }, Lite_ver, HCD900_ver = { }, Pretest_license = { };
         static bool ee_flag = false, ee_nodata = false, ee_overtime = false, running = false, isClearing = false, isUpdating = false;
         Form2 frm2 = new Form2();
         static Form3 frm3 = new Form3();
