@@ -152,6 +152,55 @@ namespace ZenvoRa.Tests
             Ui(() => Get<Button>(button).PerformClick());
         }
 
+        /// <summary>
+        /// Clicks button n of a menu page once it is enabled (the HCD-900 menu is disabled while
+        /// the device is sending).
+        /// </summary>
+        public void MenuClick(string page, int n)
+        {
+            WaitFor(() => Ui(() =>
+            {
+                Button button = (Button)Get<Control>(page).Controls.Find("button" + n, true)[0];
+                if (!button.Enabled)
+                    return false;
+                button.PerformClick();
+                return true;
+            }));
+        }
+
+        /// <summary>The frames a function page shows, one line each.</summary>
+        public string PageText(string page)
+        {
+            return Ui(() => Get<Control>(page).Controls.OfType<TextBox>().First().Text);
+        }
+
+        public Control Content
+        {
+            get { return Ui(() => Get<Panel>("panel2").Controls.Count > 0 ? Get<Panel>("panel2").Controls[0] : null); }
+        }
+
+        public Control Menu
+        {
+            get { return Ui(() => Get<Panel>("panel1").Controls[0]); }
+        }
+
+        /// <summary>Switches the connection and waits for the switch's handler to end.</summary>
+        public void Toggle(bool on)
+        {
+            Ui(() => Get<CheckBox>("toggleSwitch1").Checked = on);
+        }
+
+        public bool Connected
+        {
+            get { return Ui(() => Get<CheckBox>("toggleSwitch1").Checked); }
+        }
+
+        /// <summary>The device log from line `from` on.</summary>
+        public string[] DeviceLogSince(int from)
+        {
+            return DeviceLog().Skip(from).ToArray();
+        }
+
         public void Select(string manufacturer, string model)
         {
             Ui(() =>
@@ -194,16 +243,23 @@ namespace ZenvoRa.Tests
     }
 
     /// <summary>
-    /// Closes the window after the last test, as a user would, so that Form1_FormClosing stops
-    /// its threads and the run can end.
+    /// Ends the program after the last test: its threads are let go as Form1_FormClosing lets
+    /// them go, and the message loop ends. (Closing the window itself would end in a stack
+    /// overflow under Mono: Form1_FormClosing calls Application.Exit, which raises FormClosing
+    /// again.)
     /// </summary>
     public sealed class AppClosing : IDisposable
     {
         public void Dispose()
         {
             App app = App.Started;
-            if (app != null)
-                app.Form.BeginInvoke(new Action(app.Form.Close));
+            if (app == null)
+                return;
+            foreach (string flag in new[] { "Background_reveive", "Background_clear", "Backgroung_check" })
+                app.Set(flag, false);
+            foreach (string pause in new[] { "pauseEvent_Receive", "pauseEvent_Clear", "pauseEvent_Check" })
+                app.Get<System.Threading.ManualResetEvent>(pause).Set();
+            app.Form.BeginInvoke(new Action(Application.ExitThread));
         }
     }
 
