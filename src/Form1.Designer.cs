@@ -79,6 +79,12 @@ namespace ZenvoRa
             //
             // Column1 .. Column7: number, serial (hex, decimal), sync (hex, decimal), state, sales
             //
+            this.Column1.CellTemplate = new ZenvoRa.GridTextCell();
+            this.Column2.CellTemplate = new ZenvoRa.GridTextCell();
+            this.Column3.CellTemplate = new ZenvoRa.GridTextCell();
+            this.Column4.CellTemplate = new ZenvoRa.GridTextCell();
+            this.Column5.CellTemplate = new ZenvoRa.GridTextCell();
+            this.Column6.CellTemplate = new ZenvoRa.GridTextCell();
             this.Column1.Name = "Column1";
             this.Column1.ReadOnly = true;
             this.Column1.Width = 50;
@@ -98,7 +104,6 @@ namespace ZenvoRa
             this.Column7.Name = "Column7";
             this.Column7.Width = 80;
             this.Column6.Name = "Column6";
-            this.Column6.ReadOnly = true;
             this.Column6.Width = 80;
             //
             // textBox11: the message area

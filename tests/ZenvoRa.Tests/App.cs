@@ -85,14 +85,22 @@ namespace ZenvoRa.Tests
             {
                 if (dialog == Form || dialog == frm3 || !dialog.Visible || dialog.Modal == false)
                     continue;
-                if (dialog.GetType().FullName.Contains("FileDialog") && Files.Count > 0)
-                    FillFileDialog(dialog, Files.Dequeue());
-                else if (!Dialogs.Contains(dialog))
+                if (dialog.GetType().FullName.Contains("DialogForm"))
+                {
+                    if (Files.Count > 0)
+                        FillFileDialog(dialog, Files.Dequeue());
+                }
+                else
+                {
+                    // Any other dialog (Form6) is kept for the test to read, and closed with OK.
                     Dialogs.Add(dialog);
+                    dialog.DialogResult = DialogResult.OK;
+                }
             }
         }
 
-        // Mono's file dialog: the file name goes in its name box, then its accept button.
+        // Mono's file dialogs (a CommonDialog+DialogForm): the path goes in the name box, then
+        // the accept button is clicked.
         private static void FillFileDialog(Form dialog, string path)
         {
             List<Control> controls = new List<Control>();
@@ -199,6 +207,37 @@ namespace ZenvoRa.Tests
         public string[] DeviceLogSince(int from)
         {
             return DeviceLog().Skip(from).ToArray();
+        }
+
+        /// <summary>
+        /// Writes an image as copyeeprom reads it: two hex digits a byte, 16 a line.
+        /// </summary>
+        public static string ImageFile(byte[] image)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "zenvora-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(path, string.Join(Environment.NewLine, Enumerable.Range(0, (image.Length + 15) / 16)
+                .Select(line => string.Join(" ", image.Skip(line * 16).Take(16).Select(b => b.ToString("x2"))))));
+            return path;
+        }
+
+        public static byte[] RandomImage(int size, int seed)
+        {
+            byte[] image = new byte[size];
+            new Random(seed).NextBytes(image);
+            return image;
+        }
+
+        /// <summary>Chooses the model, then loads the image with the copyeeprom command.</summary>
+        public void Load(string manufacturer, string model, byte[] image)
+        {
+            Select(manufacturer, model);
+            Ui(() => Files.Enqueue(ImageFile(image)));
+            Command("copyeeprom");
+        }
+
+        public DataGridView Grid
+        {
+            get { return Get<DataGridView>("dataGridView1"); }
         }
 
         public void Select(string manufacturer, string model)

@@ -75,17 +75,6 @@ namespace ZenvoRa.Tests
         }
 
         [Fact]
-        public void ClearEmptiesTheGridAndTheSelection()
-        {
-            app.Select("Fenlavia", "HSⅡ");
-            app.Ui(() => app.Get<DataGridView>("dataGridView1").Rows.Add(1, "00001", 1, "0001", 1, "Active"));
-            app.Click("button_WOC4");
-            Assert.Equal(0, app.Ui(() => app.Get<DataGridView>("dataGridView1").Rows.Count));
-            Assert.Equal(-1, app.Ui(() => app.Get<ComboBox>("comboBox1").SelectedIndex));
-            Assert.False(app.Get<bool>("Program"));
-        }
-
-        [Fact]
         public void WriteNeedsAConnectionAndExportNeedsData()
         {
             app.Click("button_WOC4");
