@@ -237,7 +237,8 @@ namespace ZenvoRa
 
         /// <summary>
         /// Leaves the function pages for the brand page or the grid, in the order of the other
-        /// page switches (Form1.8.cs), with no mode command after it.
+        /// page switches (Form1.8.cs), with no mode command after it. The receive loop is resumed
+        /// only if it was running: the install and upgrade commands pause it, then call this.
         /// </summary>
         private void HCD900PageLeave(Action show)
         {
@@ -259,6 +260,7 @@ namespace ZenvoRa
                     return;
                 }
             }
+            bool receiving = pauseEvent_Receive.WaitOne(0);
             pauseEvent_Receive.Reset(); // 暫停訊息接收的背景執行緒
             allReceivedData.Clear();
             NowPage = "";
@@ -275,7 +277,8 @@ namespace ZenvoRa
             }
             LeavePage = false;
             comport.DiscardInBuffer();
-            pauseEvent_Receive.Set(); // 恢復訊息接收的背景執行緒
+            if (receiving)
+                pauseEvent_Receive.Set(); // 恢復訊息接收的背景執行緒
             pauseEvent_Clear.Reset();
         }
 

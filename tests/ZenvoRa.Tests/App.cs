@@ -24,6 +24,7 @@ namespace ZenvoRa.Tests
 
         public Form1 Form;
         public readonly List<string> Tips = new List<string>();
+        public readonly List<string> Messages = new List<string>();   // every text of textBox11
         public readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
         public readonly Queue<string> Files = new Queue<string>();
         public readonly List<Form> Dialogs = new List<Form>();
@@ -55,6 +56,7 @@ namespace ZenvoRa.Tests
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
                 timer.Tick += (s, e) => Answer();
                 timer.Start();
+                Get<TextBox>("textBox11").TextChanged += (s, e) => Messages.Add(((TextBox)s).Text);
                 Form.Shown += (s, e) =>
                 {
                     StartMessage = Get<TextBox>("textBox11").Text;
@@ -190,6 +192,14 @@ namespace ZenvoRa.Tests
         public Control Menu
         {
             get { return Ui(() => Get<Panel>("panel1").Controls[0]); }
+        }
+
+        /// <summary>Switches the connection off, then on: the emulated device is found.</summary>
+        public void Connect()
+        {
+            Toggle(false);
+            Toggle(true);
+            Assert.True(Connected);
         }
 
         /// <summary>Switches the connection and waits for the switch's handler to end.</summary>

@@ -11,18 +11,11 @@ namespace ZenvoRa.Tests
     {
         private readonly App app = App.Instance;
 
-        private void Connect()
-        {
-            app.Toggle(false);
-            app.Toggle(true);
-            Assert.True(app.Connected);
-        }
-
         [Fact]
         public void WriteSendsTheImageInFramesToTheHcd900()
         {
             byte[] image = App.RandomImage(1024, 21);
-            Connect();
+            app.Connect();
             app.Load("NEO-JCM", "NEO-JCM TM 126", image);
             app.Click("button_WOC2");
             Assert.Equal("Write completed!", app.Message);
@@ -33,7 +26,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void CreateTxOnTheHcd900SendsTheReproduceFrame()
         {
-            Connect();
+            app.Connect();
             app.Load("NICE", "NICE-BM 250", App.RandomImage(512, 22));
             app.Ui(() => app.Grid.Rows[5].Selected = true);
             string serial = app.Ui(() => (string)app.Grid.Rows[5].Cells[1].Value);

@@ -12,13 +12,6 @@ namespace ZenvoRa.Tests
     {
         private readonly App app = App.Instance;
 
-        private void Connect()
-        {
-            app.Toggle(false);
-            app.Toggle(true);
-            Assert.True(app.Connected);
-        }
-
         private bool Sent(int from, string frame)
         {
             return app.DeviceLogSince(from).Contains(frame);
@@ -27,7 +20,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void ToggleOnFindsTheHcd900()
         {
-            Connect();
+            app.Connect();
             Assert.Equal("HCD-900\rFenlavia Spain\r1006.02\r", app.Ui(() => app.Get<Label>("label5").Text));
             Assert.Contains("HCD-900 Connected", app.Message);
             Assert.Contains("Server connection error, unable to know the latest version.", app.Message);
@@ -39,7 +32,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void ToggleOffReturnsToTheMainMenuAndSendsStandby()
         {
-            Connect();
+            app.Connect();
             int from = app.DeviceLog().Length;
             app.Toggle(false);
             Assert.IsType<UserControl0>(app.Menu);
@@ -50,7 +43,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void FrequencyPageShowsWhatTheDeviceSends()
         {
-            Connect();
+            app.Connect();
             int from = app.DeviceLog().Length;
             app.MenuClick("HCD900Page", 3);
             Assert.IsType<UserControl4>(app.Content);
@@ -63,7 +56,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void FixedCodeAndCheckCodePagesSendTheirModes()
         {
-            Connect();
+            app.Connect();
             int from = app.DeviceLog().Length;
             app.MenuClick("HCD900Page", 4);
             Assert.IsType<UserControl5>(app.Content);
@@ -78,7 +71,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void CustomerPageQueriesAndLeavingItAsksFirst()
         {
-            Connect();
+            app.Connect();
             app.MenuClick("HCD900Page", 8);
             Assert.IsType<UserControl9>(app.Content);
             int from = app.DeviceLog().Length;
@@ -101,7 +94,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void RollingCodeAndCreateTxPagesAreRefused()
         {
-            Connect();
+            app.Connect();
             foreach (int page in new[] { 5, 7 })
             {
                 int tips = app.Tips.Count;
@@ -115,7 +108,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void ThePortClosingUnderAConnectionTurnsTheSwitchOff()
         {
-            Connect();
+            app.Connect();
             app.Ui(() => app.Get<System.IO.Ports.SerialPort>("comport").Close());
             App.WaitFor(() => !app.Connected, 5000);
             Assert.IsType<UserControl0>(app.Menu);

@@ -10,18 +10,11 @@ namespace ZenvoRa.Tests
     {
         private readonly App app = App.Instance;
 
-        private void Connect()
-        {
-            app.Toggle(false);
-            app.Toggle(true);
-            Assert.True(app.Connected);
-        }
-
         [Fact]
         public void WriteStreamsTheImageToTheLite()
         {
             byte[] image = App.RandomImage(4096, 11);
-            Connect();
+            app.Connect();
             app.Load("GO", "GO 500", image);
             app.Click("button_WOC2");
             Assert.Equal("Write Completed!", app.Message);
@@ -34,7 +27,7 @@ namespace ZenvoRa.Tests
         {
             byte[] image = App.RandomImage(2048, 12);
             app.Set("WriteEEData", false);
-            Connect();
+            app.Connect();
             app.Load("Fenlavia", "B / BH / H / HS", image);
             app.Click("button_WOC2");
             Assert.Equal("No write permission for Fenlavia.", app.LastTip());
@@ -48,7 +41,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void CreateTxOnTheLiteShowsTheSelectedRemote()
         {
-            Connect();
+            app.Connect();
             app.Load("SRT", "SRT 255", App.RandomImage(2048, 13));
             app.Ui(() => app.Grid.Rows[4].Selected = true);
             string serial = app.Ui(() => (string)app.Grid.Rows[4].Cells[1].Value);

@@ -10,17 +10,10 @@ namespace ZenvoRa.Tests
     {
         private readonly App app = App.Instance;
 
-        private void Connect()
-        {
-            app.Toggle(false);
-            app.Toggle(true);
-            Assert.True(app.Connected);
-        }
-
         [Fact]
         public void ToggleOnFindsTheHcdLite()
         {
-            Connect();
+            app.Connect();
             // The unit's reply: boot 0x61, version 2.1.3, serial 12 34 56. With no version list
             // from the server (the licence refusal stops it), the labels and the licence check are
             // skipped and the server error is reported.
@@ -36,7 +29,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void ToggleOffReturnsToTheMainMenuAndStopsTheLite()
         {
-            Connect();
+            app.Connect();
             int from = app.DeviceLog().Length;
             app.Toggle(false);
             Assert.IsType<UserControl0>(app.Menu);
@@ -48,7 +41,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void LiteMenuOpensHomeGridAndFrequency()
         {
-            Connect();
+            app.Connect();
             app.MenuClick("HCDLitePage", 2);
             Assert.False(app.Ui(() => app.Get<Panel>("panel2").Visible));
             app.MenuClick("HCDLitePage", 3);
@@ -60,7 +53,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void ThePortClosingUnderAConnectionTurnsTheSwitchOff()
         {
-            Connect();
+            app.Connect();
             app.Ui(() => app.Get<System.IO.Ports.SerialPort>("comport").Close());
             App.WaitFor(() => !app.Connected, 5000);
             Assert.IsType<UserControl0>(app.Menu);

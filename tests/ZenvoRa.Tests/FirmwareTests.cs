@@ -1,0 +1,214 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ZenvoRa.Tests
+{
+    public static class Firmware
+    {
+        public static readonly string Server = Path.GetFullPath(Path.Combine(
+            Path.GetDirectoryName(typeof(Firmware).Assembly.Location), "../../../../../stubs/files/www"));
+
+        /// <summary>Clicks a button even while it is hidden, as its Click event would.</summary>
+        public static void RaiseClick(App app, string button)
+        {
+            app.Ui(() => typeof(Control).GetMethod("OnClick", App.All).Invoke(app.Get<Button>(button), new object[] { EventArgs.Empty }));
+        }
+    }
+
+    [Collection("App")]
+    [Trait("Device", "lite")]
+    public class LiteFirmwareTests
+    {
+        private readonly App app = App.Instance;
+
+        private byte[] Uploaded(byte[] firmware)
+        {
+            int blocks = firmware.Length / 128 + 1;
+            return firmware.Concat(Enumerable.Repeat((byte)0x1A, blocks * 128 - firmware.Length)).ToArray();
+        }
+
+        [Fact]
+        public void InstallSendsAGblFileByXModemAndReconnects()
+        {
+            byte[] firmware = App.RandomImage(300, 31);
+            string path = Path.Combine(Path.GetTempPath(), "zenvora-" + Guid.NewGuid().ToString("N") + ".gbl");
+            File.WriteAllBytes(path, firmware);
+            app.Connect();
+            int messages = app.Messages.Count;
+            app.Ui(() => app.Files.Enqueue(path));
+            app.Command("install");
+            Assert.Equal(Uploaded(firmware), app.DeviceFile("firmware.bin"));
+            Assert.Contains("Install succeeded.", app.Messages.Skip(messages));
+            Assert.True(app.Connected);
+            Assert.Contains("HCD-Lite Connected", app.Message);
+        }
+
+        [Fact]
+        public void InstallDecodesAnRhlFile()
+        {
+            byte[] firmware = App.RandomImage(256, 32);
+            // .rhl: reversed, each byte ^ 0x15, + 9, ^ 0x21.
+            byte[] rhl = firmware.Reverse().Select(b => (byte)(((b ^ 0x15) + 9) ^ 0x21)).ToArray();
+            string path = Path.Combine(Path.GetTempPath(), "zenvora-" + Guid.NewGuid().ToString("N") + ".rhl");
+            File.WriteAllBytes(path, rhl);
+            app.Connect();
+            app.Ui(() => app.Files.Enqueue(path));
+            app.Command("install");
+            Assert.Equal(Uploaded(firmware), app.DeviceFile("firmware.bin"));
+            app.Set("extension", "");
+        }
+
+        [Fact]
+        public void TestCommandInstallsThePretestFirmwareFromTheServer()
+        {
+            byte[] firmware = File.ReadAllBytes(Path.Combine(Firmware.Server, "HCD-Lite/Pretest/MHZ_12345.gbl"));
+            app.Set("extension", "");
+            app.Connect();
+            int messages = app.Messages.Count;
+            app.Command("test12345");
+            Assert.Equal(Uploaded(firmware), app.DeviceFile("firmware.bin"));
+            Assert.Contains("Install succeeded.", app.Messages.Skip(messages));
+            app.Command("test99999");
+            Assert.Equal("No test file.", app.Message);
+        }
+
+        [Fact]
+        public void RecoverliteEndsInItsFailureWithoutAVersionList()
+        {
+            app.Connect();
+            app.Command("recoverlite");
+            Assert.Equal("Recover failed", app.Message);
+        }
+
+        [Fact]
+        public void UninstallIsRefusedOnTheLite()
+        {
+            app.Connect();
+            app.Command("uninstall");
+            Assert.Equal("HCD-Lite cannot be uninstalled", app.Message);
+        }
+
+        [Fact]
+        public void UpgradeStaysHiddenAndItsLiteBranchFindsNoFirmware()
+        {
+            app.Connect();
+            Assert.False(app.Ui(() => app.Get<Button>("button_WOC7").Visible));
+            Firmware.RaiseClick(app, "button_WOC7");
+            Assert.StartsWith("Update failed.The remote server returned an error: (404)", app.LastTip());
+            Assert.Equal("Load failed.", app.Message);
+        }
+    }
+
+    [Collection("App")]
+    [Trait("Device", "900")]
+    public class Hcd900FirmwareTests
+    {
+        private readonly App app = App.Instance;
+
+        private static byte[] Hex(string path)
+        {
+            return App.Instance.Form.ParseHexFile(File.ReadAllLines(path));
+        }
+
+        [Fact]
+        public void InstallSendsAHexFileInBlocksAndReconnects()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "zenvora-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, "TO 1006.03 FROM U1006.02.hex");
+            File.Copy(Path.Combine(Firmware.Server, "updata/Release/TO 1006.03 FROM U1006.02.hex"), path);
+            app.Connect();
+            int messages = app.Messages.Count;
+            app.Ui(() => app.Files.Enqueue(path));
+            app.Command("install");
+            Assert.Equal(Hex(path), app.DeviceFile("firmware.bin"));
+            Assert.Contains(app.Messages.Skip(messages), m => m.StartsWith("Install 1006.03") && m.Contains("Completed : 100"));
+            Assert.Contains("Install succeeded.", app.Messages.Skip(messages));
+            Assert.Contains("HCD-900 Connected", app.Message);
+        }
+
+        [Fact]
+        public void InstallWithAVersionTakesTheFileFromTheFtpList()
+        {
+            app.Connect();
+            int messages = app.Messages.Count;
+            app.Command("install1005.03");
+            Assert.Equal(Hex(Path.Combine(Firmware.Server, "updata/Install/TO 1005.03 FROM U1005.02.hex")), app.DeviceFile("firmware.bin"));
+            Assert.Contains("Install succeeded.", app.Messages.Skip(messages));
+            app.Command("install1009.99");
+            Assert.Equal("No installation file.", app.Message);
+        }
+
+        [Fact]
+        public void UninstallRemovesTheFirmware()
+        {
+            app.Connect();
+            int from = app.DeviceLog().Length;
+            app.Command("uninstall");
+            Assert.Equal("Uninstallation completed.", app.Message);
+            Assert.False(app.Connected);
+            Assert.Contains("55 55 03 53 00 00 00 aa 04", app.DeviceLogSince(from));
+        }
+
+        [Fact]
+        public void Recover900WaitsForTheRestartAndReinstalls()
+        {
+            app.Connect();
+            string pid = File.ReadAllText(Path.Combine(app.State, "device.pid")).Trim();
+            Task restart = Task.Run(() =>
+            {
+                Thread.Sleep(2500);
+                Process.Start("kill", "-USR1 " + pid).WaitForExit();
+            });
+            app.Command("recover900");
+            restart.Wait();
+            Assert.Equal("Recover succeeded", app.Message);
+            Assert.Equal(Hex(Path.Combine(Firmware.Server, "updata/Release/TO 1006.02 FROM U1006.01.hex")), app.DeviceFile("firmware.bin"));
+            Assert.True(app.Connected);
+        }
+
+        [Fact]
+        public void UpgradeStaysHiddenAndItsHcd900BranchTakesTheNextVersion()
+        {
+            app.Connect();
+            Assert.False(app.Ui(() => app.Get<Button>("button_WOC7").Visible));
+            int messages = app.Messages.Count;
+            Firmware.RaiseClick(app, "button_WOC7");
+            Assert.Contains("Update completed.", app.Messages.Skip(messages));
+            Assert.Equal(Hex(Path.Combine(Firmware.Server, "updata/Release/TO 1006.03 FROM U1006.02.hex")), app.DeviceFile("firmware.bin"));
+        }
+    }
+
+    [Collection("App")]
+    [Trait("Device", "none")]
+    public class CommandTests
+    {
+        private readonly App app = App.Instance;
+
+        [Fact]
+        public void AnUnknownWordIsAWrongCommandAndHelpDoesNothing()
+        {
+            app.Command("hello");
+            Assert.Equal("Wrong Command.", app.Message);
+            app.Command("help");
+            Assert.Equal("Wrong Command.", app.Message);
+            Assert.Equal("", app.Ui(() => app.Get<TextBox>("textBox1").Text));
+        }
+
+        [Fact]
+        public void ParseHexFileKeepsDataRecordsAndChecksEachRecord()
+        {
+            string[] file = { ":020000040000FA", "", "comment", ":0300300002337A1E", ":00000001FF" };
+            Assert.Equal(new byte[] { 0x02, 0x33, 0x7A }, app.Form.ParseHexFile(file));
+            Assert.Throws<FormatException>(() => app.Form.ParseHexFile(new[] { ":0300300002337A1F" }));   // checksum
+            Assert.Throws<FormatException>(() => app.Form.ParseHexFile(new[] { ":03003000" }));            // too short
+            Assert.Throws<FormatException>(() => app.Form.ParseHexFile(new[] { ":0400300002337A1E" }));   // data missing
+        }
+    }
+}
