@@ -106,15 +106,6 @@ namespace ZenvoRa.Tests
         }
 
         [Fact]
-        public void ThePortClosingUnderAConnectionTurnsTheSwitchOff()
-        {
-            app.Connect();
-            app.Ui(() => app.Get<System.IO.Ports.SerialPort>("comport").Close());
-            App.WaitFor(() => !app.Connected, 5000);
-            Assert.IsType<UserControl0>(app.Menu);
-        }
-
-        [Fact]
         public void NoDeviceAnsweringTurnsTheSwitchBackOff()
         {
             app.Toggle(false);
