@@ -89,10 +89,10 @@ namespace ZenvoRa
             this.Column1.ReadOnly = true;
             this.Column1.Width = 50;
             this.Column2.Name = "Column2";
-            this.Column2.Width = 110;
+            this.Column2.Width = 100;
             this.Column3.Name = "Column3";
             this.Column3.ReadOnly = true;
-            this.Column3.Width = 110;
+            this.Column3.Width = 100;
             this.Column4.Name = "Column4";
             this.Column4.Width = 100;
             this.Column5.Name = "Column5";
