@@ -224,10 +224,23 @@ namespace ZenvoRa.Tests
         /// </summary>
         public static string ImageFile(byte[] image)
         {
-            string path = Path.Combine(Path.GetTempPath(), "zenvora-" + Guid.NewGuid().ToString("N") + ".txt");
+            string path = TempPath(".txt");
             File.WriteAllText(path, string.Join(Environment.NewLine, Enumerable.Range(0, (image.Length + 15) / 16)
                 .Select(line => string.Join(" ", image.Skip(line * 16).Take(16).Select(b => b.ToString("x2"))))));
             return path;
+        }
+
+        /// <summary>A new path in the temporary folder, ending in extension.</summary>
+        public static string TempPath(string extension)
+        {
+            return Path.Combine(Path.GetTempPath(), "zenvora-" + Guid.NewGuid().ToString("N") + extension);
+        }
+
+        /// <summary>Sends a signal (STOP, CONT, USR1 for a restart) to the device emulator.</summary>
+        public void SignalDevice(string signal)
+        {
+            string pid = File.ReadAllText(Path.Combine(State, "device.pid")).Trim();
+            System.Diagnostics.Process.Start("kill", "-" + signal + " " + pid).WaitForExit();
         }
 
         public static byte[] RandomImage(int size, int seed)

@@ -29,11 +29,6 @@ namespace ZenvoRa.Tests
             });
         }
 
-        private static string TempPath(string extension)
-        {
-            return Path.Combine(Path.GetTempPath(), "zenvora-" + Guid.NewGuid().ToString("N") + extension);
-        }
-
         [Fact]
         public void CopyeepromLoadsAPlainImageIntoTheGrid()
         {
@@ -101,7 +96,7 @@ namespace ZenvoRa.Tests
         {
             byte[] image = App.RandomImage(8192, 4);
             app.Load("Fenlavia", "HSⅡ", image);
-            string path = TempPath(".txt");
+            string path = App.TempPath(".txt");
             app.Ui(() => app.Files.Enqueue(path));
             app.Click("button_WOC8");
             string text = File.ReadAllText(path);
@@ -127,7 +122,7 @@ namespace ZenvoRa.Tests
             {
                 app.Set("Venta", "");
             }
-            string path = TempPath(".xlsx");
+            string path = App.TempPath(".xlsx");
             app.Ui(() => app.Files.Enqueue(path));
             app.Click("button_WOC8");
             using (XLWorkbook book = new XLWorkbook(path))

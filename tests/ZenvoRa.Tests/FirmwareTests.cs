@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -37,7 +36,7 @@ namespace ZenvoRa.Tests
         public void InstallSendsAGblFileByXModemAndReconnects()
         {
             byte[] firmware = App.RandomImage(300, 31);
-            string path = Path.Combine(Path.GetTempPath(), "zenvora-" + Guid.NewGuid().ToString("N") + ".gbl");
+            string path = App.TempPath(".gbl");
             File.WriteAllBytes(path, firmware);
             app.Connect();
             int messages = app.Messages.Count;
@@ -55,7 +54,7 @@ namespace ZenvoRa.Tests
             byte[] firmware = App.RandomImage(256, 32);
             // .rhl: reversed, each byte ^ 0x15, + 9, ^ 0x21.
             byte[] rhl = firmware.Reverse().Select(b => (byte)(((b ^ 0x15) + 9) ^ 0x21)).ToArray();
-            string path = Path.Combine(Path.GetTempPath(), "zenvora-" + Guid.NewGuid().ToString("N") + ".rhl");
+            string path = App.TempPath(".rhl");
             File.WriteAllBytes(path, rhl);
             app.Connect();
             app.Ui(() => app.Files.Enqueue(path));
@@ -119,7 +118,7 @@ namespace ZenvoRa.Tests
         [Fact]
         public void InstallSendsAHexFileInBlocksAndReconnects()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "zenvora-" + Guid.NewGuid().ToString("N"));
+            string folder = App.TempPath("");
             Directory.CreateDirectory(folder);
             string path = Path.Combine(folder, "TO 1006.03 FROM U1006.02.hex");
             File.Copy(Path.Combine(Firmware.Server, "updata/Release/TO 1006.03 FROM U1006.02.hex"), path);
@@ -160,11 +159,10 @@ namespace ZenvoRa.Tests
         public void Recover900WaitsForTheRestartAndReinstalls()
         {
             app.Connect();
-            string pid = File.ReadAllText(Path.Combine(app.State, "device.pid")).Trim();
             Task restart = Task.Run(() =>
             {
                 Thread.Sleep(2500);
-                Process.Start("kill", "-USR1 " + pid).WaitForExit();
+                app.SignalDevice("USR1");
             });
             app.Command("recover900");
             restart.Wait();

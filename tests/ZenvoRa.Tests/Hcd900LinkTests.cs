@@ -1,5 +1,3 @@
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -109,8 +107,7 @@ namespace ZenvoRa.Tests
         public void NoDeviceAnsweringTurnsTheSwitchBackOff()
         {
             app.Toggle(false);
-            string pid = File.ReadAllText(Path.Combine(app.State, "device.pid")).Trim();
-            Process.Start("kill", "-STOP " + pid).WaitForExit();
+            app.SignalDevice("STOP");
             try
             {
                 app.Toggle(true);
@@ -119,7 +116,7 @@ namespace ZenvoRa.Tests
             }
             finally
             {
-                Process.Start("kill", "-CONT " + pid).WaitForExit();
+                app.SignalDevice("CONT");
             }
         }
     }
