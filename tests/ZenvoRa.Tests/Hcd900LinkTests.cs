@@ -10,6 +10,7 @@ namespace ZenvoRa.Tests
     {
         private readonly App app = App.Instance;
 
+        // The emulator logs a frame once it has read it, which may be after the handler returns.
         private bool Sent(int from, string frame)
         {
             return app.DeviceLogSince(from).Contains(frame);
@@ -35,7 +36,7 @@ namespace ZenvoRa.Tests
             app.Toggle(false);
             Assert.IsType<UserControl0>(app.Menu);
             Assert.IsType<UserControl3>(app.Content);
-            Assert.True(Sent(from, "55 55 21 00 df 04"));
+            App.WaitFor(() => Sent(from, "55 55 21 00 df 04"));
         }
 
         [Fact]
@@ -45,7 +46,7 @@ namespace ZenvoRa.Tests
             int from = app.DeviceLog().Length;
             app.MenuClick("HCD900Page", 3);
             Assert.IsType<UserControl4>(app.Content);
-            Assert.True(Sent(from, "55 55 21 00 df 04") && Sent(from, "55 55 11 00 ee 04"));
+            App.WaitFor(() => Sent(from, "55 55 21 00 df 04") && Sent(from, "55 55 11 00 ee 04"));
             App.WaitFor(() => app.PageText("FreqPage").Contains("55 55 01 11"));
             app.MenuClick("HCD900Page", 1);
             Assert.IsType<UserControl3_1>(app.Content);
@@ -58,10 +59,10 @@ namespace ZenvoRa.Tests
             int from = app.DeviceLog().Length;
             app.MenuClick("HCD900Page", 4);
             Assert.IsType<UserControl5>(app.Content);
-            Assert.True(Sent(from, "55 55 14 00 ed 04"));      // the Fenlavia Spain boot's fixed code mode
+            App.WaitFor(() => Sent(from, "55 55 14 00 ed 04"));      // the Fenlavia Spain boot's fixed code mode
             app.MenuClick("HCD900Page", 6);
             Assert.IsType<UserControl7>(app.Content);
-            Assert.True(Sent(from, "55 55 12 00 ee 04"));      // and its check code mode
+            App.WaitFor(() => Sent(from, "55 55 12 00 ee 04"));      // and its check code mode
             app.MenuClick("HCD900Page", 2);
             Assert.False(app.Ui(() => app.Get<Panel>("panel2").Visible));
         }
@@ -75,7 +76,7 @@ namespace ZenvoRa.Tests
             int from = app.DeviceLog().Length;
             app.Ui(() => ((Button)app.Content.Controls.OfType<Button>().First()).PerformClick());
             App.WaitFor(() => app.PageText("CustomerPage").Contains("55 55 01 00 12 34 10 06 02"));
-            Assert.True(Sent(from, "55 55 00 00 00 04"));
+            App.WaitFor(() => Sent(from, "55 55 00 00 00 04"));
 
             app.MenuClick("HCD900Page", 3);                    // answered Cancel: stay
             Assert.Equal("Are You Sure To Quit?", app.LastTip());
@@ -86,7 +87,7 @@ namespace ZenvoRa.Tests
             app.Ui(() => app.Answers.Enqueue(DialogResult.OK));
             app.MenuClick("HCD900Page", 1);
             Assert.IsType<UserControl3_1>(app.Content);
-            Assert.True(Sent(from, "55 55 21 00 df 04") && Sent(from, "55 55 20 00 e0 04"));
+            App.WaitFor(() => Sent(from, "55 55 21 00 df 04") && Sent(from, "55 55 20 00 e0 04"));
         }
 
         [Fact]
