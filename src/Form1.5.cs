@@ -949,7 +949,7 @@ namespace ZenvoRa
                                     {
                                         byte[] DataBuffer = GBL_buffer;
 
-                                        if (extension == ".rhl")
+                                        if (System.IO.Path.GetExtension(pretest_file) == ".rhl")
                                         {
                                             byte[] FileDataBuffer = DataBuffer;
                                             byte[] NewDataBuffer = new byte[GBL_buffer.Length];
@@ -1215,7 +1215,7 @@ namespace ZenvoRa
                                 GBL_buffer = Client.DownloadData(gbl_info);
                                 byte[] DataBuffer = GBL_buffer;
 
-                                if (extension == ".rhl")
+                                if (System.IO.Path.GetExtension(gbl_info) == ".rhl")
                                 {
                                     byte[] FileDataBuffer = DataBuffer;
                                     byte[] NewDataBuffer = new byte[GBL_buffer.Length];

@@ -49,7 +49,7 @@ namespace ZenvoRa.Tests
         }
 
         [Fact]
-        public void InstallDecodesAnRhlFile()
+        public void InstallDecodesAnRhlFileAndTheNextTestCommandSendsItsGblAsItIs()
         {
             byte[] firmware = App.RandomImage(256, 32);
             // .rhl: reversed, each byte ^ 0x15, + 9, ^ 0x21.
@@ -60,14 +60,15 @@ namespace ZenvoRa.Tests
             app.Ui(() => app.Files.Enqueue(path));
             app.Command("install");
             Assert.Equal(Uploaded(firmware), app.DeviceFile("firmware.bin"));
-            app.Set("extension", "");
+            app.Connect();
+            app.Command("test12345");
+            Assert.Equal(Uploaded(File.ReadAllBytes(Path.Combine(Firmware.Server, "HCD-Lite/Pretest/MHZ_12345.gbl"))), app.DeviceFile("firmware.bin"));
         }
 
         [Fact]
         public void TestCommandInstallsThePretestFirmwareFromTheServer()
         {
             byte[] firmware = File.ReadAllBytes(Path.Combine(Firmware.Server, "HCD-Lite/Pretest/MHZ_12345.gbl"));
-            app.Set("extension", "");
             app.Connect();
             int messages = app.Messages.Count;
             app.Command("test12345");
