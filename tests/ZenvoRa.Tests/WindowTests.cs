@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -24,6 +26,33 @@ namespace ZenvoRa.Tests
             Assert.Contains("Check failed(version) : The remote server returned an error: (403)", app.StartMessage);
             Assert.Contains("Please install the PL2303GC driver.", app.Tips);
             Assert.Contains("Please install the PL2303HXD driver.", app.Tips);
+        }
+
+        [Fact]
+        public void DriverPromptsOkDownloadsEachInstallerIntoTheProgramsLibFolder()
+        {
+            // The program's own build output, whose lib folder the build makes.
+            string program = Path.GetFullPath(Path.Combine(Firmware.Server, "../../../src/bin/Debug/net48")) + "/";
+            string[] installers = { "PL23XX-M_LogoDriver_Setup_4210_20240105.exe", "PL2303_DriverInstaller_1181_20170504.exe" };
+            string directory = app.Get<string>("APPDirectory");
+            foreach (string installer in installers)
+                File.Delete(Path.Combine(program, "lib", installer));
+            try
+            {
+                app.Set("APPDirectory", program);
+                app.Ui(() => { app.Answers.Enqueue(DialogResult.OK); app.Answers.Enqueue(DialogResult.OK); });
+                app.Ui(() => typeof(Form1).GetMethod("Form1_Shown", App.All).Invoke(app.Form, new object[] { app.Form, EventArgs.Empty }));
+                foreach (string installer in installers)
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(Firmware.Server, "FenlaviaHCD", installer)), File.ReadAllBytes(Path.Combine(program, "lib", installer)));
+                foreach (string driver in new[] { "PL2303GC", "PL2303HXD" })
+                    Assert.Contains("Preparing to install the " + driver + " driver..." + Environment.NewLine + "Install failed : ", app.Message);
+            }
+            finally
+            {
+                app.Set("APPDirectory", directory);
+                foreach (string installer in installers)
+                    File.Delete(Path.Combine(program, "lib", installer));
+            }
         }
 
         [Fact]
