@@ -656,7 +656,7 @@ namespace ZenvoRa
             {
 
             }
-            Application.Exit();
+            if (e.CloseReason != CloseReason.ApplicationExitCall) Application.Exit();
         }
 
         static string DownloadStringWithTimeout(string url, int timeout)

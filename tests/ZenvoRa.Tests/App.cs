@@ -305,23 +305,17 @@ namespace ZenvoRa.Tests
     }
 
     /// <summary>
-    /// Ends the program after the last test: its threads are let go as Form1_FormClosing lets
-    /// them go, and the message loop ends. (Closing the window itself would end in a stack
-    /// overflow under Mono: Form1_FormClosing calls Application.Exit, which raises FormClosing
-    /// again.)
+    /// Ends the program after the last test by closing its window: Form1_FormClosing lets the
+    /// threads and the port go and calls Application.Exit, which under Mono raises FormClosing
+    /// again (a run that overflowed the stack there would write no results).
     /// </summary>
     public sealed class AppClosing : IDisposable
     {
         public void Dispose()
         {
             App app = App.Started;
-            if (app == null)
-                return;
-            foreach (string flag in new[] { "Background_reveive", "Background_clear", "Backgroung_check" })
-                app.Set(flag, false);
-            foreach (string pause in new[] { "pauseEvent_Receive", "pauseEvent_Clear", "pauseEvent_Check" })
-                app.Get<System.Threading.ManualResetEvent>(pause).Set();
-            app.Form.BeginInvoke(new Action(Application.ExitThread));
+            if (app != null)
+                app.Ui(app.Form.Close);
         }
     }
 
