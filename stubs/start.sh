@@ -53,5 +53,5 @@ unshare -m bash -c '
     if [[ -e $port ]]; then mount --bind "$(cat "$ZENVORA_STATE/tty")" "$port"; fi
   done
   export LD_PRELOAD=$ZENVORA_STATE/ptyshim.so
-  if [[ -z ${DISPLAY:-} ]]; then exec xvfb-run -a -s "-screen 0 1280x800x24" "$@"; else exec "$@"; fi
+  if [[ -z ${DISPLAY:-} ]]; then exec xvfb-run -a -s "-noreset -screen 0 1280x800x24" "$@"; else exec "$@"; fi
 ' start "$@"

@@ -20,6 +20,7 @@ namespace ZenvoRa.Tests
     {
         private static readonly object gate = new object();
         private static App instance;
+        private static Exception startFailure;
         public static readonly BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
         public Form1 Form;
@@ -43,7 +44,13 @@ namespace ZenvoRa.Tests
             get
             {
                 lock (gate)
-                    return instance ?? (instance = new App());
+                {
+                    // A start that failed (no display, say) fails every later test at once.
+                    if (startFailure != null)
+                        throw new TimeoutException("Form1 did not start", startFailure);
+                    try { return instance ?? (instance = new App()); }
+                    catch (Exception e) { startFailure = e; throw; }
+                }
             }
         }
 
