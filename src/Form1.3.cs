@@ -276,6 +276,7 @@ namespace ZenvoRa
                             if (response != null)
                                 response.Close();
                         }
+                        if (OpenFile) break;    //找到更新檔就不再找下一版
                     }
                     if (OpenFile)
                     {

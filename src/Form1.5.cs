@@ -28,7 +28,7 @@ namespace ZenvoRa
                         if (Lite_900 == false)
                         {
                             comport.DiscardInBuffer();
-                            SendDataBuffer = new byte[] { 0x55, 0x55, 0x01, 0x00, 0xFE, 0x04 };
+                            SendDataBuffer = new byte[] { 0x55, 0x55, 0x01, 0x00, 0xFF, 0x04 };
                             comport.Write(SendDataBuffer, 0, 6);
 
                             ReceiveDataBuffer = ReceiveByteDataWithTimeout(6000, 14);
@@ -181,6 +181,7 @@ namespace ZenvoRa
                                                 OpenFile = true;
                                             else
                                             {
+                                                OpenFile = false;
                                                 if (Language == "中文")
                                                     Tip("檔案格式錯誤。", 2);
                                                 else if (Language == "English")
@@ -551,6 +552,7 @@ namespace ZenvoRa
                                             }
                                             else
                                             {
+                                                OpenFile = false;
                                                 if (Language == "中文")
                                                     Tip("檔案格式錯誤。", 2);
                                                 else if (Language == "English")
@@ -644,6 +646,7 @@ namespace ZenvoRa
 
                                             byte[] SendData = installHEX.ToArray();
                                             ReceiveDataBuffer = null;
+                                            readbuffer = "";
                                             comport.Write(SendData, 0, SendData.Length);         //Byte 1~264
                                             ReceiveDataBuffer = ReceiveByteDataWithTimeout(1000, 7);
 
@@ -1589,6 +1592,7 @@ namespace ZenvoRa
 
                                             byte[] SendData = installHEX.ToArray();
                                             ReceiveDataBuffer = null;
+                                            readbuffer = "";
                                             comport.Write(SendData, 0, SendData.Length);         //Byte 1~264
                                             ReceiveDataBuffer = ReceiveByteDataWithTimeout(1000, 7);
 

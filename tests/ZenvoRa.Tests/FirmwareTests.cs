@@ -46,6 +46,14 @@ namespace ZenvoRa.Tests
             Assert.Contains("Install succeeded.", app.Messages.Skip(messages));
             Assert.True(app.Connected);
             Assert.Contains("HCD-Lite Connected", app.Message);
+
+            // A file of another kind is refused, also after an install.
+            string text = App.TempPath(".txt");
+            File.WriteAllBytes(text, App.RandomImage(200, 33));
+            app.Ui(() => app.Files.Enqueue(text));
+            app.Command("install");
+            Assert.Equal("File Format Error.", app.LastTip());
+            Assert.Equal(Uploaded(firmware), app.DeviceFile("firmware.bin"));
         }
 
         [Fact]
@@ -131,6 +139,49 @@ namespace ZenvoRa.Tests
             Assert.Contains(app.Messages.Skip(messages), m => m.StartsWith("Install 1006.03") && m.Contains("Completed : 100"));
             Assert.Contains("Install succeeded.", app.Messages.Skip(messages));
             Assert.Contains("HCD-900 Connected", app.Message);
+
+            // A file of another kind is refused, also after an install, and nothing is erased.
+            string text = Path.Combine(folder, "TO 1006.04 FROM U1006.03.txt");
+            File.Copy(path, text);
+            int from = app.DeviceLog().Length;
+            app.Ui(() => app.Files.Enqueue(text));
+            app.Command("install");
+            Assert.Equal("File Format Error.", app.LastTip());
+            Assert.Equal("No installation file.", app.Message);
+            Assert.DoesNotContain(app.DeviceLogSince(from), line => line.StartsWith("55 55 03 53"));
+        }
+
+        [Fact]
+        public void InstallFailsAtABlockTheDeviceDoesNotAnswer()
+        {
+            // 48 KiB in Intel hex records of 16 bytes: 192 blocks.
+            byte[] firmware = App.RandomImage(48 * 1024, 34);
+            string folder = App.TempPath("");
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, "TO 1006.03 FROM U1006.02.hex");
+            File.WriteAllLines(path, Enumerable.Range(0, firmware.Length / 16).Select(n =>
+            {
+                byte[] record = new byte[] { 16, (byte)(n * 16 >> 8), (byte)(n * 16), 0 }.Concat(firmware.Skip(n * 16).Take(16)).ToArray();
+                return ":" + BitConverter.ToString(record).Replace("-", "") + ((byte)-record.Sum(b => b)).ToString("X2");
+            }).Concat(new[] { ":00000001FF" }));
+            app.Connect();
+            app.Ui(() => app.Files.Enqueue(path));
+            Task stop = Task.Run(() =>
+            {
+                App.WaitFor(() => app.DeviceFile("firmware.bin").Length >= 20 * 256, 60000);
+                app.SignalDevice("STOP");
+            });
+            try
+            {
+                Assert.True(Task.Run(() => app.Command("install")).Wait(60000));
+                Assert.Equal("Install Failed", app.Message);
+                Assert.True(app.DeviceFile("firmware.bin").Length < firmware.Length);
+            }
+            finally
+            {
+                stop.Wait();
+                app.SignalDevice("CONT");
+            }
         }
 
         [Fact]
@@ -153,6 +204,7 @@ namespace ZenvoRa.Tests
             app.Command("uninstall");
             Assert.Equal("Uninstallation completed.", app.Message);
             Assert.False(app.Connected);
+            Assert.Contains("55 55 01 00 ff 04", app.DeviceLogSince(from));         // the query, its checksum making the bytes add up to 0
             Assert.Contains("55 55 03 53 00 00 00 aa 04", app.DeviceLogSince(from));
         }
 
@@ -181,6 +233,21 @@ namespace ZenvoRa.Tests
             Firmware.RaiseClick(app, "button_WOC7");
             Assert.Contains("Update completed.", app.Messages.Skip(messages));
             Assert.Equal(Hex(Path.Combine(Firmware.Server, "updata/Release/TO 1006.03 FROM U1006.02.hex")), app.DeviceFile("firmware.bin"));
+
+            // With a newer version known, its file is the one installed when the server has it.
+            string master = Path.Combine(Firmware.Server, "updata/Release/TO 1006.05 FROM U1006.02.hex");
+            File.Copy(Path.Combine(Firmware.Server, "updata/Release/TO 1006.02 FROM U1006.01.hex"), master);
+            try
+            {
+                app.Set("HCD900_Master_FW_ver", 1006.05);
+                Firmware.RaiseClick(app, "button_WOC7");
+                Assert.Equal(Hex(master), app.DeviceFile("firmware.bin"));
+            }
+            finally
+            {
+                File.Delete(master);
+                app.Set("HCD900_Master_FW_ver", 0.0);
+            }
         }
     }
 
