@@ -156,7 +156,8 @@ namespace ZenvoRa
             {
                 pauseEvent_Clear.WaitOne();
                 Thread.Sleep(1000);
-                allReceivedData.Clear();
+                lock (allReceivedData)
+                    allReceivedData.Clear();
                 next_tmp = 0;
             }
         }
@@ -201,7 +202,8 @@ namespace ZenvoRa
         /// </summary>
         private static void InputTimer_Tick(object sender, System.Timers.ElapsedEventArgs e)
         {
-            allReceivedData.Clear();
+            lock (allReceivedData)
+                allReceivedData.Clear();
             next_tmp = 0;
             running = false;
         }

@@ -650,7 +650,7 @@ namespace ZenvoRa
                         else
                         {
                             // Held reset while this handler exchanges frames on the port. The Set
-                            // at the end comes after the result message.
+                            // at the end of either branch comes after the result message.
                             pauseEvent_Receive.Reset();
                             if (Language == "中文")
                                 textBox11.Text = "寫入中...";
@@ -665,8 +665,10 @@ namespace ZenvoRa
 
                             // ee_checkcount counts the bytes the device acknowledged in this run.
                             // It must start at 0 so that it can equal ee_count only after every
-                            // frame of this write.
+                            // frame of this write, and ee_flag false so that an earlier write's
+                            // result is not shown when this one fails before a frame is answered.
                             ee_checkcount = 0;
+                            ee_flag = false;
                             ee_overtime = false;
 
                             // No format chosen: only a message is shown and no frame is sent.
@@ -697,6 +699,7 @@ namespace ZenvoRa
                                     textBox11.Text = "Choisissez le fabricant.";
                                     Tip("Choisissez le fabricant.", 2);
                                 }
+                                pauseEvent_Receive.Set();
                             }
                             else
                             {
@@ -862,7 +865,7 @@ namespace ZenvoRa
                                                     // 4096-byte chip.
                                                     if (ee_SEL1 == 0 && (Brand == "NEO-JCM TM 126" || Brand == "NEO-JCM TM 2G 126"))
                                                         value = new byte[] { EEPROM[l + k + 512 - 5] };
-                                                    else if (ee_SEL1 == 0 && (Brand == "NEO-JCM TM 500" || Brand == "NEO-JCM TM 2G 500"))
+                                                    else if (ee_SEL1 == 0 && (Brand == "NEO-JCM TM 500" || Brand == "NEO-JCM TM 2G 500" || Brand == "ERREKA 500" || Brand == "ERREKA 1000"))
                                                         value = new byte[] { EEPROM[l + k + 2048 - 5] };
                                                     else
                                                         value = new byte[] { EEPROM[l + k - 5] };

@@ -176,7 +176,7 @@ namespace ZenvoRa
                 else if (Language == "Español")
                 {
                     textBox11.Text = "Sin datos.";
-                    Tip("Sin datos.", 3);
+                    Tip("Sin datos.", 1);
                 }
                 else if (Language == "Português")
                 {

@@ -25,6 +25,7 @@ namespace ZenvoRa
                 // Remove an existing event-handler, if present, to avoid
                 // adding multiple handlers when the editing control is reused.
                 editBox.KeyPress -= DataGridViewTextBox_KeyPress;
+                editBox.KeyPress -= CellLength_KeyPress;
 
                 // Add the event handler. 
                 int maxLength = 0;
@@ -36,7 +37,7 @@ namespace ZenvoRa
                     maxLength = 4;
                 if (maxLength > 0)
                 {
-                    editBox.KeyPress += (object s, System.Windows.Forms.KeyPressEventArgs evt) =>
+                    editBox.KeyPress += CellLength_KeyPress = (object s, System.Windows.Forms.KeyPressEventArgs evt) =>
                     {
                         int selectlen = editBox.SelectionLength;
                         // Typed text replaces the selection, so the selected length is subtracted
@@ -159,9 +160,15 @@ namespace ZenvoRa
                     // Selected items use the highlight text colour so they contrast with the
                     // highlight that DrawBackground paints.
                     if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
+                    {
+                        brush.Dispose();
                         brush = SystemBrushes.HighlightText;
+                    }
 
                     e.Graphics.DrawString(comboBox.Items[e.Index].ToString(), comboBox.Font, brush, e.Bounds, format);
+                    format.Dispose();
+                    if (brush != SystemBrushes.HighlightText)
+                        brush.Dispose();
                 }
  
             }
@@ -791,15 +798,6 @@ namespace ZenvoRa
             // panel1 is cleared before the Lite page is added, while panel2 only has a page added.
             panel1.Controls.Clear();
             panel1.Controls.Add(HCDLitePage);
-            // At this point Customer_Boot still holds its value from before this connection, and
-            // the disconnect branch clears it to "". It is only reassigned from this unit's reply
-            // further down.
-            if (Customer_Boot == "Fenlavia Spain")
-                panel2.Controls.Add(FenlaviaSpainPage);
-            else if (Customer_Boot == "Taiwan")
-                panel2.Controls.Add(TaiwanPage);
-            else
-                panel2.Controls.Add(FenlaviaPage);
             // After the query there is a 100 ms pause, then up to eight bytes are read into
             // Customer_FW.
             byte[] Query = new byte[4];
@@ -940,6 +938,14 @@ namespace ZenvoRa
                     message_textbox = Environment.NewLine + "Erreur de connexion au serveur, impossible de connaître la dernière version.";
                 textBox11.Text = textBox11.Text + message_textbox;
             }
+            // The brand page follows the boot name that this unit's reply set above; without a
+            // server version list Customer_Boot keeps its value, "" after a disconnect.
+            if (Customer_Boot == "Fenlavia Spain")
+                panel2.Controls.Add(FenlaviaSpainPage);
+            else if (Customer_Boot == "Taiwan")
+                panel2.Controls.Add(TaiwanPage);
+            else
+                panel2.Controls.Add(FenlaviaPage);
             // Only pauseEvent_Check is left signalled after a Lite connection.
             pauseEvent_Clear.Reset();
             pauseEvent_Receive.Reset();

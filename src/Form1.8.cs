@@ -68,7 +68,7 @@ namespace ZenvoRa
             LeavePage = false;
             comport.DiscardInBuffer();
             // The reply to this mode command is not awaited here.
-            comport.Write(new byte[] { 0x55, 0x55, 0x11, 0x00, 0xEE, 0x04 }, 0, 6);
+            comport.Write(new byte[] { 0x55, 0x55, 0x11, 0x00, 0xEF, 0x04 }, 0, 6);
             comport.DiscardInBuffer();
             pauseEvent_Receive.Set(); // 恢復訊息接收的背景執行緒
             // Only the Freq page sets pauseEvent_Clear; every other page resets it.
@@ -118,7 +118,7 @@ namespace ZenvoRa
             comport.DiscardInBuffer();
             // Fenlavia Spain gets a different mode command for this page.
             if (Customer_Boot == "Fenlavia Spain")
-                comport.Write(new byte[] { 0x55, 0x55, 0x14, 0x00, 0xED, 0x04 }, 0, 6);
+                comport.Write(new byte[] { 0x55, 0x55, 0x14, 0x00, 0xEC, 0x04 }, 0, 6);
             else
                 comport.Write(new byte[] { 0x55, 0x55, 0x12, 0x00, 0xEE, 0x04 }, 0, 6);
             // This reply is awaited before the loop resumes, so it does not reach the parser.
@@ -502,7 +502,8 @@ namespace ZenvoRa
                     comport.Read(rtn, 0, bytesReceived);
 
                     // 將接收到的資料添加到緩衝區
-                    allReceivedData.AddRange(rtn);
+                    lock (allReceivedData)
+                        allReceivedData.AddRange(rtn);
                     dataReceivedRecently = true;
                     processTimer.Stop(); // 停止計時器
 
@@ -514,6 +515,7 @@ namespace ZenvoRa
                     if (NowPage == "Freq")
                     {
                         // 安全地處理資料
+                        lock (allReceivedData)
                         while (allReceivedData.Count > 5)
                         {
                             quit = false;
@@ -523,6 +525,7 @@ namespace ZenvoRa
                                 next_tmp = 0;
 
                             // 使用臨時變數處理迴圈，避免多執行緒問題
+                            int scan_from = next_tmp;
                             for (i = next_tmp; i <= allReceivedData.Count - 5; i++)
                             {
                                 // 確保尋找資料的開頭是 0x55 0x55 和訪問點
@@ -637,6 +640,9 @@ namespace ZenvoRa
                                 }
                             }
 
+                            // A scan from the start that found no header leaves nothing to parse.
+                            if (scan_from == 0 && i > allReceivedData.Count - 5)
+                                quit = true;
                             // 根据需要结束外层循环
                             if (quit)
                             {
@@ -668,6 +674,7 @@ namespace ZenvoRa
             try
             {
                 // 安全地處理資料
+                lock (allReceivedData)
                 while (allReceivedData.Count > 5)
                 {
                     quit = false;
@@ -677,6 +684,7 @@ namespace ZenvoRa
                         next_tmp = 0;
 
                     // 使用臨時變數處理迴圈，避免多執行緒問題
+                    int scan_from = next_tmp;
                     for (i = next_tmp; i <= allReceivedData.Count - 5; i++)
                     {
                         // 確保尋找資料的開頭是 0x55 0x55 和訪問點
@@ -696,9 +704,13 @@ namespace ZenvoRa
                                 // Here 0x05 is an escape. If the two bytes after it are the
                                 // checksum and 0x04, the frame ends. An escaped 0x05, 0x04 or 0x55
                                 // is summed as data and stepped over, so it cannot be taken for a
-                                // header or the end mark.
+                                // header or the end mark. An 05 with one byte after it is a frame
+                                // still arriving. Any other byte after 05 is summed as data, and
+                                // the 05 is counted in changeline because the copy below drops it.
                                 if (allReceivedData[j] == 0x05)
                                 {
+                                    if (j + 2 >= allReceivedData.Count)
+                                        break;
                                     byte expected_checksum1 = (byte)(0 - checksum);
                                     byte current1 = allReceivedData[j + 1];
                                     byte next1 = allReceivedData[j + 2];
@@ -717,6 +729,8 @@ namespace ZenvoRa
                                             j++;
                                             changeline++;
                                         }
+                                        else
+                                            changeline++;
 
                                     }
                                 }
@@ -793,6 +807,9 @@ namespace ZenvoRa
                         }
                     }
 
+                    // A scan from the start that found no header leaves nothing to parse.
+                    if (scan_from == 0 && i > allReceivedData.Count - 5)
+                        quit = true;
                     // 根据需要结束外层循环
                     if (quit)
                     {

@@ -19,6 +19,8 @@ namespace ZenvoRa
         byte[] EEPROM = new byte[8192];
         byte[] SendDataBuffer, ReceiveDataBuffer;
         string[] ports;
+        // The length limit of the grid's editing box, kept so that the next edit can remove it.
+        KeyPressEventHandler CellLength_KeyPress;
 
         // NowPage names the function page that receives parsed frames: Freq, FixedCode,
         // RollingCode, CheckCode, Reproduce or Customer; "" for the brand page and the grid.

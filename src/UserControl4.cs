@@ -25,7 +25,7 @@ namespace ZenvoRa
 
         protected override void OnButton()
         {
-            DataSent?.Invoke(this, new byte[] { 0x55, 0x55, 0x11, 0x00, 0xEE, 0x04 });
+            DataSent?.Invoke(this, new byte[] { 0x55, 0x55, 0x11, 0x00, 0xEF, 0x04 });
         }
 
         public void Reset()

@@ -28,7 +28,7 @@ namespace ZenvoRa
         protected override void OnButton()
         {
             if (boot == "Fenlavia Spain")
-                DataSent?.Invoke(this, new byte[] { 0x55, 0x55, 0x14, 0x00, 0xED, 0x04 });
+                DataSent?.Invoke(this, new byte[] { 0x55, 0x55, 0x14, 0x00, 0xEC, 0x04 });
             else
                 DataSent?.Invoke(this, new byte[] { 0x55, 0x55, 0x12, 0x00, 0xEE, 0x04 });
         }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace ZenvoRa.Tests
@@ -57,6 +58,42 @@ namespace ZenvoRa.Tests
             finally
             {
                 received.Clear();
+                app.Set("NowPage", page);
+            }
+        }
+
+        [Fact]
+        public void ParserEndsAtNoiseWaitsForAnUnfinishedEscapeAndDropsA05BeforeData()
+        {
+            List<byte> received = app.Get<List<byte>>("allReceivedData");
+            string page = app.Get<string>("NowPage");
+            MethodInfo parse = typeof(Form1).GetMethod("ProcessTimerElapsed", App.All);
+            try
+            {
+                app.Ui(() => app.Get<UserControl7>("CheckCodePage").Reset());
+                app.Set("NowPage", "CheckCode");
+                // More than five bytes and no header: the parse ends and leaves them.
+                received.Clear();
+                received.AddRange(new byte[] { 0x01, 0x02, 0x03, 0x04, 0x06, 0x07, 0x08 });
+                Assert.True(Task.Run(() => parse.Invoke(null, new object[] { null, null })).Wait(5000));
+                Assert.Equal(7, received.Count);
+                // A frame that so far ends in 05 and one more byte is still arriving.
+                received.Clear();
+                received.AddRange(new byte[] { 0x55, 0x55, 0x01, 0x10, 0x05, 0x20 });
+                parse.Invoke(null, new object[] { null, null });
+                Assert.Equal(6, received.Count);
+                // 05 before an ordinary byte is dropped, and the frame keeps its end mark.
+                received.Clear();
+                received.AddRange(new byte[] { 0x55, 0x55, 0x01, 0x05, 0x20, 0xDF, 0x04 });
+                parse.Invoke(null, new object[] { null, null });
+                App.WaitFor(() => app.PageText("CheckCodePage").Length > 0);
+                Assert.Equal("55 55 01 20 DF 04", app.PageText("CheckCodePage").Trim());
+            }
+            finally
+            {
+                app.Get<System.Timers.Timer>("_inputTimer").Stop();
+                received.Clear();
+                app.Set("running", false);
                 app.Set("NowPage", page);
             }
         }

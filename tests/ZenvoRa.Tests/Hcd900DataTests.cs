@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace ZenvoRa.Tests
@@ -21,6 +23,31 @@ namespace ZenvoRa.Tests
             Assert.Equal("Write completed!", app.Message);
             Assert.Equal("Write completed!", app.LastTip());
             Assert.Equal(image, app.DeviceFile("eeprom.bin"));
+
+            // ERREKA 500's 4096 bytes go in two passes, the second one from the second half.
+            image = App.RandomImage(4096, 23);
+            app.Load("ERREKA", "ERREKA 500", image);
+            app.Click("button_WOC2");
+            Assert.Equal("Write completed!", app.Message);
+            Assert.Equal(image, app.DeviceFile("eeprom.bin").Reverse().Take(4096).Reverse());   // the emulator keeps appending until an address repeats
+
+            // A write that the device does not answer fails, after one that succeeded.
+            app.SignalDevice("STOP");
+            try
+            {
+                app.Click("button_WOC2");
+                Assert.Equal("Write failed!", app.Message);
+            }
+            finally
+            {
+                app.SignalDevice("CONT");
+            }
+
+            // With no model chosen only a message is shown, and the receive loop goes on.
+            app.Ui(() => app.Get<ComboBox>("comboBox2").SelectedIndex = -1);
+            app.Click("button_WOC2");
+            Assert.Equal("Choose manufacturer.", app.LastTip());
+            Assert.True(app.Get<ManualResetEvent>("pauseEvent_Receive").WaitOne(0));
         }
 
         [Fact]

@@ -46,7 +46,7 @@ namespace ZenvoRa.Tests
             int from = app.DeviceLog().Length;
             app.MenuClick("HCD900Page", 3);
             Assert.IsType<UserControl4>(app.Content);
-            App.WaitFor(() => Sent(from, "55 55 21 00 df 04") && Sent(from, "55 55 11 00 ee 04"));
+            App.WaitFor(() => Sent(from, "55 55 21 00 df 04") && Sent(from, "55 55 11 00 ef 04"));
             App.WaitFor(() => app.PageText("FreqPage").Contains("55 55 01 11"));
             app.MenuClick("HCD900Page", 1);
             Assert.IsType<UserControl3_1>(app.Content);
@@ -59,7 +59,7 @@ namespace ZenvoRa.Tests
             int from = app.DeviceLog().Length;
             app.MenuClick("HCD900Page", 4);
             Assert.IsType<UserControl5>(app.Content);
-            App.WaitFor(() => Sent(from, "55 55 14 00 ed 04"));      // the Fenlavia Spain boot's fixed code mode
+            App.WaitFor(() => Sent(from, "55 55 14 00 ec 04"));      // the Fenlavia Spain boot's fixed code mode
             app.MenuClick("HCD900Page", 6);
             Assert.IsType<UserControl7>(app.Content);
             App.WaitFor(() => Sent(from, "55 55 12 00 ee 04"));      // and its check code mode
