@@ -29,7 +29,7 @@ namespace ZenvoRa
                         else gbl_info = "http://firmware.example/HCD-Lite/Release/Fendavio_" + Lite_Master_FW_ver / 100 + "." + (Lite_Master_FW_ver % 100) / 10 + "." + Lite_Master_FW_ver % 10+ ".gbl";
                     }
 
-                    WebClient web = new WebClient();
+                    using (WebClient web = new WebClient())
                     GBL_buffer = web.DownloadData(gbl_info);
                     OpenFile = true;
                     //如果最低版號最後一位數是0,就不用顯示,ex. 3.0.0 -> 3.0; 5.0.3 -> 5.0.3
@@ -68,6 +68,7 @@ namespace ZenvoRa
                 }
                 if (OpenFile)
                 {
+                    Xmodem_Flag = false;    //每次都要重新握手
                     try
                     {
                         if (Language == "中文") textBox11.Text = "載入資料中";
@@ -101,7 +102,7 @@ namespace ZenvoRa
                 if (Xmodem_Flag)
                 {
                     byte[] all = GBL_buffer;
-                    int file_process_num = 128 - Convert.ToByte(all.Length % 128);
+                    int file_process_num = (128 - Convert.ToByte(all.Length % 128)) % 128;
                     byte[] append = new byte[file_process_num];
                     if (file_process_num != 0)
                     {
@@ -174,8 +175,13 @@ namespace ZenvoRa
                         EventArgs ea = new EventArgs();
                         toggleSwitch1_CheckedChanged(toggleSwitch1, ea);
                     }
-                    catch (Exception)
+                    catch (Exception t)
                     {
+                        if (Language == "中文") textBox11.Text = "更新失敗。" + t.Message;
+                        else if (Language == "English") textBox11.Text = "Update failed." + t.Message;
+                        else if (Language == "Español") textBox11.Text = "Fallo en la actualización." + t.Message;
+                        else if (Language == "Português") textBox11.Text = "Falha na atualização." + t.Message;
+                        else if (Language == "Français") textBox11.Text = "Échec de la mise à jour." + t.Message;
                     }
                     button_WOC7.Enabled = false;
                 }
@@ -356,7 +362,7 @@ namespace ZenvoRa
                             {
                                 double percentage = Convert.ToDouble(i2 + 1) / Convert.ToDouble(buffer_loop);
                                 string percent = percentage.ToString("p0");
-                                string updateFW_ver = hex_file.Substring(3, 7);
+                                string updateFW_ver = hex_file.Substring(3, hex_file.IndexOf(" FROM") - 3);
                                 if (Language == "中文") message_textbox = "最新版本為 " + updateFW_ver + Environment.NewLine + "更新中..." + Environment.NewLine + "已完成：" + percent;
                                 else if (Language == "English") message_textbox = "Latest Version is " + updateFW_ver + Environment.NewLine + "Updating program..." + Environment.NewLine + "Completed : " + percent;
                                 else if (Language == "Español") message_textbox = "La última versión es " + updateFW_ver + Environment.NewLine + "Actualizando..." + Environment.NewLine + "Completo : " + percent;

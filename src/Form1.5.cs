@@ -137,9 +137,9 @@ namespace ZenvoRa
                         else if (Language == "Español")
                             textBox11.Text = "Instalando...";
                         else if (Language == "Português")
-                            message_textbox = "Instalando...";
+                            textBox11.Text = "Instalando...";
                         else if (Language == "Français")
-                            message_textbox = "Installation...";
+                            textBox11.Text = "Installation...";
 
                         if (Lite_900 == true)
                         {
@@ -279,7 +279,7 @@ namespace ZenvoRa
 
 
                                         // Get Data Length
-                                        int DataRemain = 0x80 - Convert.ToByte(DataBuffer.Length % 0x80);
+                                        int DataRemain = (0x80 - Convert.ToByte(DataBuffer.Length % 0x80)) % 0x80;
                                         byte[] EmptyBuffer = new byte[DataRemain];
 
                                         if (DataRemain != 0)
@@ -470,7 +470,7 @@ namespace ZenvoRa
                                 if (textBox1.Text.Length == 14)
                                 {
                                     HexBuffer = textBox1.Text.Substring(7, 7);
-                                    double hexversion = double.Parse(HexBuffer, System.Globalization.CultureInfo.InvariantCulture);
+                                    double.TryParse(HexBuffer, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double hexversion);  //不是數字就是0,不會有此安裝檔
 
                                     hex_info = "http://updates.example/updata/Install/";
                                     hex_file = "TO " + hexversion.ToString("F2", System.Globalization.CultureInfo.InvariantCulture) + " FROM U" + (hexversion - 0.01).ToString("F2", System.Globalization.CultureInfo.InvariantCulture) + ".hex";
@@ -570,6 +570,7 @@ namespace ZenvoRa
                                     }
                                     catch (Exception)
                                     {
+                                        OpenFile = false;
                                         if (Language == "中文")
                                             Tip("檔案資料錯誤。", 2);
                                         else if (Language == "English")
@@ -691,9 +692,9 @@ namespace ZenvoRa
                                             else if (Language == "Español")
                                                 textBox11.Text = "Instalación exitosa.";
                                             else if (Language == "Português")
-                                                message_textbox = "Instalação bem-sucedida.";
+                                                textBox11.Text = "Instalação bem-sucedida.";
                                             else if (Language == "Français")
-                                                message_textbox = "IInstallation réussie.";
+                                                textBox11.Text = "IInstallation réussie.";
 
                                             // Load Database for new Firmware.
                                             this_database_file = Application.StartupPath + @"\lib\RemoteDatabase_" + HCD900_Customer_ver.Substring(0, 4) + ".xls";
@@ -969,7 +970,7 @@ namespace ZenvoRa
                                         }
 
                                         // Get Data Length
-                                        int DataRemain = 0x80 - Convert.ToByte(DataBuffer.Length % 0x80);
+                                        int DataRemain = (0x80 - Convert.ToByte(DataBuffer.Length % 0x80)) % 0x80;
                                         byte[] EmptyBuffer = new byte[DataRemain];
 
                                         if (DataRemain != 0)
@@ -1074,9 +1075,9 @@ namespace ZenvoRa
                                                 else if (Language == "Español")
                                                     textBox11.Text = "Instalación exitosa.";
                                                 else if (Language == "Português")
-                                                    message_textbox = "Instalação bem-sucedida.";
+                                                    textBox11.Text = "Instalação bem-sucedida.";
                                                 else if (Language == "Français")
-                                                    message_textbox = "IInstallation réussie.";
+                                                    textBox11.Text = "IInstallation réussie.";
 
                                                 comport.Write("2");
                                                 Thread.Sleep(InputDelay);
@@ -1235,7 +1236,7 @@ namespace ZenvoRa
                                 }
 
                                 // Get Data Length
-                                int DataRemain = 0x80 - Convert.ToByte(DataBuffer.Length % 0x80);
+                                int DataRemain = (0x80 - Convert.ToByte(DataBuffer.Length % 0x80)) % 0x80;
                                 byte[] EmptyBuffer = new byte[DataRemain];
 
                                 if (DataRemain != 0)
@@ -1817,7 +1818,7 @@ namespace ZenvoRa
                                         }
                                         else
                                         {
-                                            Console.WriteLine($"無法解析的十六進制數字: {hexValue}");
+                                            throw new FormatException($"無法解析的十六進制數字: {hexValue}");
                                         }
                                     }
                                 }

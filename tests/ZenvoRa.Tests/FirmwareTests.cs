@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Ports;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -28,7 +29,7 @@ namespace ZenvoRa.Tests
 
         private byte[] Uploaded(byte[] firmware)
         {
-            int blocks = firmware.Length / 128 + 1;
+            int blocks = (firmware.Length + 127) / 128;
             return firmware.Concat(Enumerable.Repeat((byte)0x1A, blocks * 128 - firmware.Length)).ToArray();
         }
 
@@ -111,6 +112,69 @@ namespace ZenvoRa.Tests
             Assert.StartsWith("Update failed.The remote server returned an error: (404)", app.LastTip());
             Assert.Equal("Load failed.", app.Message);
         }
+
+        [Fact]
+        public void UpgradeSendsTheNewVersionByXModemAndShowsWhatStopsIt()
+        {
+            // 513 blocks: long enough for the port to be lost part-way.
+            byte[] firmware = App.RandomImage(64 * 1024 + 100, 35);
+            string release = Path.Combine(Firmware.Server, "HCD-Lite/Release");
+            Directory.CreateDirectory(release);
+            string path = Path.Combine(release, "MHZ_3.0.0.gbl");
+            File.WriteAllBytes(path, firmware);
+            try
+            {
+                app.Set("Lite_Master_FW_ver", 300);
+                app.Connect();
+                int messages = app.Messages.Count;
+                Firmware.RaiseClick(app, "button_WOC7");
+                Assert.Equal(Uploaded(firmware), app.DeviceFile("firmware.bin"));
+                Assert.Contains("Update completed.", app.Messages.Skip(messages));
+
+                // A device that does not answer the handshake, after an update that went well, gets nothing.
+                app.Connect();
+                int from = app.DeviceLog().Length;
+                app.SignalDevice("STOP");
+                try
+                {
+                    Assert.True(Task.Run(() => Firmware.RaiseClick(app, "button_WOC7")).Wait(20000));
+                    Assert.Equal("Load failed.", app.Message);
+                }
+                finally
+                {
+                    app.SignalDevice("CONT");
+                }
+                App.WaitFor(() => app.DeviceLogSince(from).Length > 0);
+                Thread.Sleep(200);
+
+                // A port lost part-way fails the update.
+                app.Connect();
+                from = app.DeviceLog().Length;
+                messages = app.Messages.Count;
+                Task click = Task.Run(() => Firmware.RaiseClick(app, "button_WOC7"));
+                App.WaitFor(() => app.DeviceLogSince(from).Contains("31"));
+                app.Get<SerialPort>("comport").Close();
+                Assert.True(click.Wait(20000));
+                Assert.Contains(app.Messages.Skip(messages), m => m.StartsWith("Update failed."));
+                Assert.DoesNotContain("Update completed.", app.Messages.Skip(messages));
+            }
+            finally
+            {
+                File.Delete(path);
+                Directory.Delete(release);
+                app.Set("Lite_Master_FW_ver", 0);
+                // The emulator is left in the upload: a block of zeros (refused) and an ETB end it.
+                app.Ui(() =>
+                {
+                    SerialPort port = app.Get<SerialPort>("comport");
+                    if (!port.IsOpen)
+                        port.Open();
+                    port.Write(new byte[133], 0, 133);
+                    port.Write(new byte[] { 0x17 }, 0, 1);
+                });
+                Thread.Sleep(200);
+            }
+        }
     }
 
     [Collection("App")]
@@ -147,6 +211,15 @@ namespace ZenvoRa.Tests
             app.Ui(() => app.Files.Enqueue(text));
             app.Command("install");
             Assert.Equal("File Format Error.", app.LastTip());
+            Assert.Equal("No installation file.", app.Message);
+            Assert.DoesNotContain(app.DeviceLogSince(from), line => line.StartsWith("55 55 03 53"));
+
+            // So is a .hex file that does not parse.
+            string bad = Path.Combine(folder, "TO 1006.04 FROM U1006.03.hex");
+            File.WriteAllText(bad, ":0300300002337A1F");
+            app.Ui(() => app.Files.Enqueue(bad));
+            app.Command("install");
+            Assert.Equal("File error.", app.LastTip());
             Assert.Equal("No installation file.", app.Message);
             Assert.DoesNotContain(app.DeviceLogSince(from), line => line.StartsWith("55 55 03 53"));
         }
@@ -193,6 +266,8 @@ namespace ZenvoRa.Tests
             Assert.Equal(Hex(Path.Combine(Firmware.Server, "updata/Install/TO 1005.03 FROM U1005.02.hex")), app.DeviceFile("firmware.bin"));
             Assert.Contains("Install succeeded.", app.Messages.Skip(messages));
             app.Command("install1009.99");
+            Assert.Equal("No installation file.", app.Message);
+            app.Command("install1006.0x");
             Assert.Equal("No installation file.", app.Message);
         }
 
