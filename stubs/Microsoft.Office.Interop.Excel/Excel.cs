@@ -1,6 +1,6 @@
 // Stand-in for Microsoft.Office.Interop.Excel: Excel is a host program that no registry serves.
-// It holds only the members that Form1.4.cs calls and hands the work on to ClosedXML, which writes
-// a real .xlsx file. Row and column numbers are 1-based, as in Excel.
+// It holds only the members that Form1.Export.cs calls and hands the work on to ClosedXML, which
+// writes a real .xlsx file. Row and column numbers are 1-based, as in Excel.
 using System;
 using System.IO;
 using ClosedXML.Excel;

@@ -239,8 +239,9 @@ namespace ZenvoRa
 
         /// <summary>
         /// Leaves the function pages for the brand page or the grid, in the order of the other
-        /// page switches (Form1.8.cs), with no mode command after it. The receive loop is resumed
-        /// only if it was running: the install and upgrade commands pause it, then call this.
+        /// page switches (Form1.PagesAndReceive.cs), with no mode command after it. The receive
+        /// loop is resumed only if it was running: the install and upgrade commands pause it, then
+        /// call this.
         /// </summary>
         private void HCD900PageLeave(Action show)
         {

@@ -12,7 +12,7 @@ namespace ZenvoRa
         /// <summary>
         /// Shows the first count bytes of EEPROM: EEData gets them as lower-case hex, and the grid
         /// one row a remote of the model in Brand, read from the same places that
-        /// dataGridView1_CellValueChanged writes and restores (Form1.6.cs). Fenlavia and
+        /// dataGridView1_CellValueChanged writes and restores (Form1.GridEdit.cs). Fenlavia and
         /// Professional images have no remotes to show.
         /// </summary>
         private void ShowEEPROM(int count)
