@@ -279,7 +279,7 @@ namespace ZenvoRa
 
 
                                         // Get Data Length
-                                        int DataRemain = (0x80 - Convert.ToByte(DataBuffer.Length % 0x80)) % 0x80;
+                                        int DataRemain = (0x80 - DataBuffer.Length % 0x80) % 0x80;
                                         byte[] EmptyBuffer = new byte[DataRemain];
 
                                         if (DataRemain != 0)
@@ -970,7 +970,7 @@ namespace ZenvoRa
                                         }
 
                                         // Get Data Length
-                                        int DataRemain = (0x80 - Convert.ToByte(DataBuffer.Length % 0x80)) % 0x80;
+                                        int DataRemain = (0x80 - DataBuffer.Length % 0x80) % 0x80;
                                         byte[] EmptyBuffer = new byte[DataRemain];
 
                                         if (DataRemain != 0)
@@ -1236,7 +1236,7 @@ namespace ZenvoRa
                                 }
 
                                 // Get Data Length
-                                int DataRemain = (0x80 - Convert.ToByte(DataBuffer.Length % 0x80)) % 0x80;
+                                int DataRemain = (0x80 - DataBuffer.Length % 0x80) % 0x80;
                                 byte[] EmptyBuffer = new byte[DataRemain];
 
                                 if (DataRemain != 0)

@@ -418,7 +418,7 @@ namespace ZenvoRa
                             EEData[10 + e.RowIndex * 8] = texts_tmp.Substring(4, 2).ToLower();
                             EEData[11 + e.RowIndex * 8] = texts_tmp.Substring(6, 2).ToLower();
 
-                            texts_tmp = texts_tmp = (string)dataGridView1.Rows[e.RowIndex].Cells[3].Value;  //SYNC CODE                         
+                            texts_tmp = (string)dataGridView1.Rows[e.RowIndex].Cells[3].Value;  //SYNC CODE                         
                             EEData[12 + e.RowIndex * 8] = texts_tmp.Substring(0, 2).ToLower();
                             EEData[13 + e.RowIndex * 8] = texts_tmp.Substring(2, 2).ToLower();
 

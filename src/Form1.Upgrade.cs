@@ -102,11 +102,11 @@ namespace ZenvoRa
                 if (Xmodem_Flag)
                 {
                     byte[] all = GBL_buffer;
-                    int file_process_num = (128 - Convert.ToByte(all.Length % 128)) % 128;
+                    int file_process_num = (128 - all.Length % 128) % 128;
                     byte[] append = new byte[file_process_num];
                     if (file_process_num != 0)
                     {
-                        for (int i = 0; i < file_process_num; i++) append[i] = (byte)0x1A;
+                        for (int i = 0; i < file_process_num; i++) append[i] = 0x1A;
                     }
                     byte[] Final_File = new byte[all.Length + append.Length];
                     all.CopyTo(Final_File, 0);
@@ -297,11 +297,11 @@ namespace ZenvoRa
                         //讀取Bootloader信息
                         comport.DiscardInBuffer();
                         comport.Write(new byte[] { 0x55, 0x55, 0x09, 0x00, 0xF7, 0x04 }, 0, 6);
-                        receiveCMD = ReceiveByteDataWithTimeout(3000, 7);
+                        receiveCMD = ReceiveByteDataWithTimeout(InputDelay, 7);
                         //結束Bootloader
                         comport.DiscardInBuffer();
                         comport.Write(new byte[] { 0x55, 0x55, 0x03, 0x53, 0x00, 0x00, 0x00, 0xAA, 0x04 }, 0, 9);
-                        receiveCMD = ReceiveByteDataWithTimeout(3000, 7);
+                        receiveCMD = ReceiveByteDataWithTimeout(InputDelay, 7);
 
                         List<byte> dataByteList = new List<byte>();
                         byte[] bufferSegment = new byte[259];
