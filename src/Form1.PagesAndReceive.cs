@@ -385,9 +385,7 @@ namespace ZenvoRa
         /// </summary>
         private byte[] ReceiveByteDataWithTimeout(int timeoutMilliseconds, int length)
         {
-            Stopwatch stopwatch = new Stopwatch();
-            stopwatch.Reset();
-            stopwatch = Stopwatch.StartNew();
+            Stopwatch stopwatch = Stopwatch.StartNew();
             byte[] receivedData = new byte[comport.ReadBufferSize];
             int bytesRead = 0;
 
